@@ -218,7 +218,7 @@ public class BattleManager : MonoBehaviour {
             }
         }
         Vector2 MonPos = new Vector2(x, y);
-        GameObject mon = Instantiate(monObj, MonPos, Quaternion.identity) as GameObject;
+        GameObject mon = Instantiate(monObj, MonPos, Quaternion.identity);
         monsters.Add(mon);
     }
     /// <summary>
