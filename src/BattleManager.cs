@@ -115,8 +115,7 @@ public class BattleManager : MonoBehaviour {
     {
         // Wave Text
         Text text = WaveInfo.transform.Find("wavenum").GetComponent<Text>();
-        int tempNum = num + 1;
-        text.text = "WAVE " + tempNum.ToString();
+        text.text = "WAVE " + (num + 1).ToString();
         WaveInfo.SetActive(true);
     }
 
