@@ -125,7 +125,7 @@ public class BattleManager : MonoBehaviour {
         WaveInfo.SetActive(false);
         sm.PlaySingle(startSound);
         // Aim of Gun
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < aim.Length; i++)
         {
             // The lanes sit at x = -1.8, 0 and 1.8 for i = 0, 1, 2. MonPos uses the same formula,
             // so aims and monsters line up exactly.
