@@ -142,7 +142,7 @@ public class BattleManager : MonoBehaviour {
     // Monster Spawn
     void MonSpawn()
     {
-        int num = NumOfNum();
+        int num = NumOfMon();
         MonLine(num);
     }
 
@@ -150,7 +150,7 @@ public class BattleManager : MonoBehaviour {
     /// Returns how many lanes to try this tick. rand runs 1..100. At level 3, 1..53 gives 2, 54..95
     /// gives 1 and 96..100 gives 0. The chance of 2 stops rising at 70 from level 20.
     /// </summary>
-    int NumOfNum()
+    int NumOfMon()
     {
         int rand = Random.Range(1, 101);
         int stopNum = 50 + level;
