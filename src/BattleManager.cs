@@ -142,8 +142,7 @@ public class BattleManager : MonoBehaviour {
     // Monster Spawn
     void MonSpawn()
     {
-        int num = NumOfMon();
-        MonLine(num);
+        MonLine(NumOfMon());
     }
 
     /// <summary>
